@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class LoginController : MonoBehaviour {
+    Model model;
+    PHPWrapper php;
+    PHPWrapper.LoginDesc Logindesc;
+
+    void Start()
+    {
+        model = FindObjectOfType<Model>();
+        php = FindObjectOfType<PHPWrapper>();
+    }
+
+    void Update()
+    { 
+        if (Logindesc != null && Logindesc.done)
+        {
+            if (Logindesc.success)
+            {
+                Debug.Log("rem after: " + (bool)Logindesc.tag);
+
+                if( (bool)Logindesc.tag)
+                {
+                    Debug.Log("save pw");
+                    Settings.SetUserLogin(Logindesc.user, Logindesc.pw);
+                }
+
+                model.CurState = Model.State.GetFilmsByDate;
+            }
+            else
+            {
+                Debug.Log("error Login");
+            }
+
+            Logindesc = null;
+        }
+    }
+
+    public void Login(string username, string hashPw, bool remember = false)
+    {
+        if (model.CurState == Model.State.login)
+        {
+            Logindesc = new PHPWrapper.LoginDesc(username, hashPw);
+            Logindesc.tag = remember;
+            php.AsyncLogin(Logindesc);
+        }
+    }
+}
