@@ -3,14 +3,16 @@ using System.Collections;
 using System.Collections.Generic;
 
 public class PHPWrapper : MonoBehaviour {
-    private const string WWWLOGIN = "https://watchlist.example/watchlist/queries/login.php";
-    private const string WWWGETFILMBYDATE = "https://watchlist.example/watchlist/queries/getFilmByDate.php";
-    private const string WWWGETFILMBYNAME = "https://watchlist.example/watchlist/queries/getFilmsByName.php";
-    private const string WWWGETFILMBYRATEING = "https://watchlist.example/watchlist/queries/getFilmRecommendation.php";
-    private const string WWWRATEFILM = "https://watchlist.example/watchlist/queries/rateFilm.php";
-    private const string WWWADDFILM = "https://watchlist.example/watchlist/queries/addFilm.php";
-    private const string WWWSETIMDBLINK = "https://watchlist.example/watchlist/queries/setImdbLink.php";
-    private const string WWWUPDATEIMDBRATING = "https://watchlist.example/watchlist/queries/updateIMDbRating.php";
+    private const string WWWLOGIN = "/watchlist/queries/login.php";
+    private const string WWWGETFILMBYDATE = "/watchlist/queries/getFilmByDate.php";
+    private const string WWWGETFILMBYNAME = "/watchlist/queries/getFilmsByName.php";
+    private const string WWWGETFILMBYRATEING = "/watchlist/queries/getFilmRecommendation.php";
+    private const string WWWRATEFILM = "/watchlist/queries/rateFilm.php";
+    private const string WWWADDFILM = "/watchlist/queries/addFilm.php";
+    private const string WWWSETIMDBLINK = "/watchlist/queries/setImdbLink.php";
+    private const string WWWUPDATEIMDBRATING = "/watchlist/queries/updateIMDbRating.php";
+
+    public string serverUrl = "https://watchlist.example";
 
     [SerializeField]
     Model.User myUserData;
@@ -283,7 +285,7 @@ public class PHPWrapper : MonoBehaviour {
             form.AddField(key, fields[key]);
         }
 
-        var postRequest = new WWW(desc.link, form.data, headerId);
+        var postRequest = new WWW(serverUrl + desc.link, form.data, headerId);
         yield return postRequest;
 
         if (getSesssionCookie)  //conection oriented e.g. Login
