@@ -193,7 +193,7 @@ public class Player
         Console.WriteLine(result());
     }
 
-    // Showing the screen that shows already reloads it.
+    // A screen asked for again is reloaded.
     static void Show(Model.State screen)
     {
         if (model.CurState == screen)
