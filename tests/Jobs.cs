@@ -9,9 +9,9 @@ public class Jobs : IDisposable
     string configHome = Directory.CreateTempSubdirectory().FullName;
 
     // Runs the start on the commands and gives back what it printed.
-    string Run(string commands)
+    string Run(string commands, string locale = null)
     {
-        var start = Server.Launch("Player.dll", server.url, configHome);
+        var start = Server.Launch("Player.dll", server.url, configHome, locale);
         start.StandardError.ReadToEndAsync();
         start.StandardInput.Write(commands);
         start.StandardInput.Close();
@@ -55,6 +55,9 @@ public class Jobs : IDisposable
     {
         string output = Run("login ann pw1\ncanvas add 1979 5 - Alien\nbydate 1979 5\nrate 1 8.5\n");
         Assert.EndsWith("films:\n1 Alien \nstate: GetFilmsByDate\nfilms:\n1 Alien \n    ann 8.5\n", output);
+
+        output = Run("login bob pw2\nbydate 1979 5\nrate 1 6,5\ncanvas bydate 1979 5\n", "de_DE.UTF-8");
+        Assert.EndsWith("films:\n1 Alien \n    ann 8,5\n    bob 6,5\n1;Alien;1979;8.5;ann;;5\n1;Alien;1979;6.5;bob;;5\n", output);
     }
 
     [Fact]

@@ -27,12 +27,18 @@ public class Rules : IDisposable
     }
 
     [Fact]
-    public void A_wrong_password_logs_no_one_in()
+    public void A_wrong_password_or_no_server_logs_no_one_in()
     {
         login.Login("ann", Hash.getHashSha256("pw2"));
         PlayerLoop.Run(2);
         Assert.StartsWith("error", php.answer);
         Assert.Equal(Model.State.login, model.CurState);
+
+        php.serverUrl = "http://127.0.0.1:1";
+        var offline = Login("ann", "pw1");
+        php.AsyncLogin(offline);
+        Assert.True(offline.done);
+        Assert.False(offline.success);
     }
 
     [Fact]
@@ -51,7 +57,8 @@ public class Rules : IDisposable
     public void Film_lists_gather_a_films_ratings_and_skip_the_empty_ones()
     {
         php.AsyncLogin(Login("ann", "pw1"));
-        php.AsyncAddFilm(new PHPWrapper.AddFilmDesc("Alien", "1979", "5", true, 8));
+        var add = new PHPWrapper.AddFilmDesc("Alien", "1979", "5", true, 8);
+        php.AsyncAddFilm(add);
         php.AsyncAddFilm(new PHPWrapper.AddFilmDesc("Brazil", "1979", "5", false, 0));
         php.AsyncLogin(Login("bob", "pw2"));
         php.AsyncRateFilm(new PHPWrapper.RateFilmDesc(1, 6));
@@ -63,6 +70,7 @@ public class Rules : IDisposable
         var byRating = new PHPWrapper.GetFilmByRatingDesc();
         php.AsyncGetFilmByRating(byRating);
 
+        Assert.True(add.success);
         foreach (var films in new[] { byDate.films, byName.films, byRating.films })
         {
             Assert.Equal(new[] { "Alien", "Brazil" }, films.Select(f => f.name));

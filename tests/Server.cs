@@ -23,13 +23,15 @@ public class Server : IDisposable
         url = "http://127.0.0.1:" + port;
     }
 
-    public static Process Launch(string dll, string args, string configHome)
+    public static Process Launch(string dll, string args, string configHome, string locale = null)
     {
         var info = new ProcessStartInfo("dotnet", dll + " " + args);
         info.WorkingDirectory = AppContext.BaseDirectory;
         info.RedirectStandardInput = info.RedirectStandardOutput = info.RedirectStandardError = true;
         if (configHome != null)
             info.Environment["XDG_CONFIG_HOME"] = configHome;
+        if (locale != null)
+            info.Environment["LC_ALL"] = locale;
         return Process.Start(info);
     }
 

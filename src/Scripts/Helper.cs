@@ -9,10 +9,10 @@ public class Helper
         return i;
     }
 
-    public static float ToFloat(string s)
+    public static float ToFloat(string s, System.IFormatProvider provider = null)
     {
         float f = 0f;
-        float.TryParse(s, out f);
+        float.TryParse(s, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, provider, out f);
         return f;
     }
 

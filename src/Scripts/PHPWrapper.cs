@@ -101,7 +101,7 @@ public class PHPWrapper : MonoBehaviour {
             {
                 Debug.Log(split[1]);
                 Model.Film film = new Model.Film(System.Convert.ToInt32(split[0]), split[1], split[5]);
-                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3]));
+                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3], System.Globalization.CultureInfo.InvariantCulture));
 
                 int i = data.films.IndexOf(film);
                 if (i == -1)     //new film
@@ -143,7 +143,7 @@ public class PHPWrapper : MonoBehaviour {
             {
                 Debug.Log(split[1]);
                 Model.Film film = new Model.Film(System.Convert.ToInt32(split[0]), split[1], split[5]);
-                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3]));
+                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3], System.Globalization.CultureInfo.InvariantCulture));
 
                 int i = data.films.IndexOf(film);
                 if (i == -1)     //new film
@@ -184,7 +184,7 @@ public class PHPWrapper : MonoBehaviour {
             {
                 Debug.Log(split[1]);
                 Model.Film film = new Model.Film(System.Convert.ToInt32(split[0]), split[1], split[5]);
-                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3]));
+                Model.FilmRating rating = new Model.FilmRating(split[4], Helper.ToFloat(split[3], System.Globalization.CultureInfo.InvariantCulture));
 
                 int i = data.films.IndexOf(film);
                 if (i == -1)     //new film
@@ -208,7 +208,7 @@ public class PHPWrapper : MonoBehaviour {
         var fields = new Dictionary<string, string>
         {
             {"id", data.id.ToString() },
-            {"value", data.value.ToString() }
+            {"value", data.value.ToString(System.Globalization.CultureInfo.InvariantCulture) }
         };
 
         StartCoroutine(AsyncPostRequest(data, fields, null));
@@ -258,6 +258,7 @@ public class PHPWrapper : MonoBehaviour {
                     {"value", data.ratingValue.ToString() }
                 };
                 yield return StartCoroutine(AsyncPostRequest(data, fields));
+                data.success = true;
             }
         }
         
@@ -288,12 +289,14 @@ public class PHPWrapper : MonoBehaviour {
         var postRequest = new WWW(serverUrl + desc.link, form.data, headerId);
         yield return postRequest;
 
-        if (getSesssionCookie)  //conection oriented e.g. Login
+        string setCookie;
+        if (getSesssionCookie && postRequest.responseHeaders.TryGetValue("SET-COOKIE", out setCookie))  //conection oriented e.g. Login
         {
-            string cookie = postRequest.responseHeaders["SET-COOKIE"].Split(';')[2].Split('=')[2];
+            string[] cookie = setCookie.Split(';');
 
             headerId.Clear();
-            headerId.Add("Cookie", "LCWSID=" + cookie);
+            if (cookie.Length > 2 && cookie[2].Split('=').Length > 2)
+                headerId.Add("Cookie", "LCWSID=" + cookie[2].Split('=')[2]);
         }
 
         answer = postRequest.text;

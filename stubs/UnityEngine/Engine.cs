@@ -237,7 +237,16 @@ namespace UnityEngine
             foreach (var header in headers)
                 request.Headers.TryAddWithoutValidation(header.Key, header.Value);
 
-            var response = client.Send(request);
+            HttpResponseMessage response;
+            try
+            {
+                response = client.Send(request);
+            }
+            catch (HttpRequestException)
+            {
+                text = string.Empty;   // as Unity's WWW on a failed request: an empty text and no headers
+                return;
+            }
             text = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();
             foreach (var header in response.Headers.Concat(response.Content.Headers))
                 responseHeaders[header.Key.ToUpperInvariant()] = string.Join(", ", header.Value);
