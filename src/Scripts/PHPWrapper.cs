@@ -310,7 +310,7 @@ public class PHPWrapper : MonoBehaviour {
 
     #endregion
 
-    #region 'Desc📄'
+    #region Desc
     public class PhpAsyncDesc
     {
         public string link = string.Empty;  //call before start coroutine
