@@ -271,16 +271,11 @@ namespace UnityEngine
         public float y;
         public float z;
 
-        public Vector3(float x, float y, float z = 0f)
+        public Vector3(float x, float y, float z)
         {
             this.x = x;
             this.y = y;
             this.z = z;
-        }
-
-        public static implicit operator Vector2(Vector3 v)
-        {
-            return new Vector2(v.x, v.y);
         }
     }
 }
