@@ -7,8 +7,8 @@ public class Hash {
     public static string getHashSha256(string text)
     {
         byte[] bytes = Encoding.UTF8.GetBytes(text);
-        SHA256Managed hashstring = new SHA256Managed();
-        byte[] hash = hashstring.ComputeHash(bytes);
+        SHA256Managed sha256 = new SHA256Managed();
+        byte[] hash = sha256.ComputeHash(bytes);
         string hashString = string.Empty;
         foreach (byte x in hash)
         {
